@@ -78,8 +78,9 @@ namespace Microsoft.SharePoint
 					{
 						attachments.SubFolders.Add(item.ID.ToString(), new SPFolder { Files = item.Attachments.files });
 					}
-					lists.SubFolders.Add(list.Title, new SPFolder());
-					lists.SubFolders[list.Title].SubFolders.Add("Attachments", attachments);
+					SPFolder listFolder = new SPFolder();
+					listFolder.SubFolders.Add("Attachments", attachments);
+					lists.SubFolders.Add(list.Title, listFolder);
 				}
 				return new Dictionary<string, SPFolder> { { "Lists", lists } };
 			}

@@ -38,7 +38,8 @@ namespace Microsoft.SharePoint
 			Func<SPListItem, bool> where = Condition(caml.Element("Where").Elements().Single());
 			SPListItemCollection found = new SPListItemCollection(this);
 			found.items = Items.Where(where).ToList();
-			foreach (XElement order in caml.Elements("OrderBy").Elements("FieldRef"))
+			// OrderBy is stable, so sorting by the last key first leaves the first key leading.
+			foreach (XElement order in caml.Elements("OrderBy").Elements("FieldRef").Reverse())
 			{
 				Guid field = Fields[(string)order.Attribute("Name")].Id;
 				found.items = found.items.OrderBy(item => Convert.ToInt64(item[field])).ToList();

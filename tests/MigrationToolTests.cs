@@ -59,10 +59,10 @@ namespace MongoMigrationTool.Tests
 			typeof(Button).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Find<Button>(button), new object[] { EventArgs.Empty });
 		}
 
-		void LoadSource(string source = "Projects", string destination = "Projects Archive")
+		void LoadSource(string source = "Projects")
 		{
 			Find<ComboBox>("ddlListasI").Text = source;
-			Find<ComboBox>("ddlListasF").Text = destination;
+			Find<ComboBox>("ddlListasF").Text = "Projects Archive";
 			Click("cmdCargarCampos");
 		}
 
