@@ -117,8 +117,7 @@ namespace MongoMigrationTool
 					
 					mossLists = mossWeb.Lists;
 
-					// Appends titles without clearing the combo boxes first, so each click adds
-					// the titles again.
+					// Replaces the titles in both combo boxes with this subsite's lists.
 					PopulateListsDropDowns(ref mossLists);
 
 				}
@@ -487,13 +486,13 @@ namespace MongoMigrationTool
 								mossFieldCh.Required                 = mossList.Fields[mossFieldID].Required;
 								mossFieldCh.DefaultFormula           = ((SPFieldChoice)mossList.Fields[mossFieldID]).DefaultFormula;
 								mossFieldCh.DefaultValue			= ((SPFieldChoice)mossList.Fields[mossFieldID]).DefaultValue;
-								// Choices are appended to whatever the destination column already
-								// holds. Running this again on an existing column adds every
-								// choice once more.
+								// The destination column ends with exactly the source's choices.
+								mossFieldCh.Choices.Clear();
 								foreach(string item in ((SPFieldChoice)mossList.Fields[mossFieldID]).Choices)
 								{
 									mossFieldCh.Choices.Add( item);
 								}
+								mossFieldCh.ChoicesJumpTo.Clear();
 								foreach(string item in ((SPFieldChoice)mossList.Fields[mossFieldID]).ChoicesJumpTo)
 								{
 									mossFieldCh.ChoicesJumpTo.Add(item);
@@ -523,10 +522,9 @@ namespace MongoMigrationTool
 								mossFieldMC.Required                 = mossList.Fields[mossFieldID].Required;
 								mossFieldMC.DefaultFormula			= ((SPFieldMultiChoice)mossList.Fields[mossFieldID]).DefaultFormula;
 								mossFieldMC.DefaultValue			= ((SPFieldMultiChoice)mossList.Fields[mossFieldID]).DefaultValue;
+								mossFieldMC.Choices.Clear();
 								foreach (string item in ((SPFieldMultiChoice)mossList.Fields[mossFieldID]).Choices)
 								{
-									// Appends like the single-choice case, so repeated runs repeat
-									// the entries.
 									mossFieldMC.Choices.Add( item);
 								}
 								mossFieldMC.FillInChoice			= ((SPFieldMultiChoice)mossList.Fields[mossFieldID]).FillInChoice;
@@ -1424,7 +1422,7 @@ namespace MongoMigrationTool
 		#region Methods
 
 		/// <summary>
-		/// Adds every list title of the web to both drop-downs. A null collection leaves them
+		/// Rebuilds both drop-downs with every list title of the web. A null collection leaves them
 		/// untouched.
 		/// </summary>
 		private void PopulateListsDropDowns(ref SPListCollection mossLists)
@@ -1432,6 +1430,8 @@ namespace MongoMigrationTool
 			try
 			{
 				if ( mossLists == null ) return;
+				ddlListasI.Items.Clear();
+				ddlListasF.Items.Clear();
 
 				foreach(SPList aList in mossLists)
 				{
@@ -1589,8 +1589,7 @@ namespace MongoMigrationTool
 
 		/// <summary>
 		/// Like the replicate columns handler, but settings are copied only onto columns this run
-		/// adds. Columns already on the destination are not changed, so a repeated run does not
-		/// append choices again.
+		/// adds. Columns already on the destination are not changed.
 		/// </summary>
 		private void cmdReplicarColumnasNoExistentes_Click(object sender, System.EventArgs e)
 		{
@@ -1833,10 +1832,12 @@ namespace MongoMigrationTool
                                     mossFieldCh.Required = mossList.Fields[mossFieldID].Required;
                                     mossFieldCh.DefaultFormula = ((SPFieldChoice)mossList.Fields[mossFieldID]).DefaultFormula;
                                     mossFieldCh.DefaultValue = ((SPFieldChoice)mossList.Fields[mossFieldID]).DefaultValue;
+                                    mossFieldCh.Choices.Clear();
                                     foreach (string item in ((SPFieldChoice)mossList.Fields[mossFieldID]).Choices)
                                     {
                                         mossFieldCh.Choices.Add(item);
                                     }
+                                    mossFieldCh.ChoicesJumpTo.Clear();
                                     foreach (string item in ((SPFieldChoice)mossList.Fields[mossFieldID]).ChoicesJumpTo)
                                     {
                                         mossFieldCh.ChoicesJumpTo.Add(item);
@@ -1863,6 +1864,7 @@ namespace MongoMigrationTool
                                     mossFieldMC.Required = mossList.Fields[mossFieldID].Required;
                                     mossFieldMC.DefaultFormula = ((SPFieldMultiChoice)mossList.Fields[mossFieldID]).DefaultFormula;
                                     mossFieldMC.DefaultValue = ((SPFieldMultiChoice)mossList.Fields[mossFieldID]).DefaultValue;
+                                    mossFieldMC.Choices.Clear();
                                     foreach (string item in ((SPFieldMultiChoice)mossList.Fields[mossFieldID]).Choices)
                                     {
                                         mossFieldMC.Choices.Add(item);

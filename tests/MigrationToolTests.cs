@@ -151,6 +151,7 @@ namespace MongoMigrationTool.Tests
 		public void LoadListsFillsBothDropDowns()
 		{
 			Click("cmdCargarListas");
+			Click("cmdCargarListas");
 			Assert.Equal(new[] { "Projects", "Projects Archive" }, Texts(Find<ComboBox>("ddlListasI").Items));
 			Assert.Equal(new[] { "Projects", "Projects Archive" }, Texts(Find<ComboBox>("ddlListasF").Items));
 			Assert.Empty(messages);
@@ -225,7 +226,7 @@ namespace MongoMigrationTool.Tests
 		/// <summary>
 		/// Runs a replicate button with every column checked, after taking the skipped Attachments
 		/// type off the destination, and checks that each copied type arrived with the source's
-		/// settings.
+		/// settings and, for Tags, exactly the source's choices.
 		/// </summary>
 		XElement ReplicateColumns(string button)
 		{
@@ -239,6 +240,7 @@ namespace MongoMigrationTool.Tests
 				Assert.Equal(Settings(field), Settings(Field(destination, field.Attribute("Title").Value)));
 			}
 			Assert.Null(Field(destination, "Attachments"));
+			Assert.Equal(new[] { "Web", "Mobile", "Data" }, Field(destination, "Tags").Element("Choices").Elements().Select(c => c.Value));
 			Assert.Equal("Process Completed", messages.Single());
 			return Field(destination, "Priority");
 		}
@@ -248,7 +250,7 @@ namespace MongoMigrationTool.Tests
 		{
 			XElement priority = ReplicateColumns("cmdReplicarColumnas");
 			Assert.Equal(Settings(Field(List("Projects"), "Priority")), Settings(priority));
-			Assert.Equal(new[] { "High", "Low", "High", "Normal", "Low" }, priority.Element("Choices").Elements().Select(c => c.Value));
+			Assert.Equal(new[] { "High", "Normal", "Low" }, priority.Element("Choices").Elements().Select(c => c.Value));
 		}
 
 		[Fact]
