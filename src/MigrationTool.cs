@@ -772,10 +772,9 @@ namespace MongoMigrationTool
 						sourceItemAttachmentsFolder = null;
 						try
 						{
-							// Attachments live in Lists/<list title>/Attachments/<item ID>. The
-							// path uses the list title, so it only resolves when that matches the
-							// list's folder name.
-							sourceItemAttachmentsFolder = item.Web.Folders["Lists"].SubFolders[item.ParentList.Title].SubFolders["Attachments"].SubFolders[item.ID.ToString()];
+							// Attachments live in Lists/<list folder name>/Attachments/<item ID>. The
+							// folder name comes from the list's URL and can differ from its title.
+							sourceItemAttachmentsFolder = item.Web.Folders["Lists"].SubFolders[item.ParentList.RootFolder.Name].SubFolders["Attachments"].SubFolders[item.ID.ToString()];
 							
 							foreach(SPFile aFile in sourceItemAttachmentsFolder.Files)
 							{
@@ -787,8 +786,10 @@ namespace MongoMigrationTool
 								binFile = null;
 							}
 						}
-						catch
+						catch( Exception ex )
 						{
+							// An item without attachments has no folder; any other failure is shown.
+							if ( item.Attachments.Count > 0 ) MessageBox.Show(ex.Message + " < - > " + ex.StackTrace);
 						}
 						mossListItem = null;
 						sourceItemAttachmentsFolder = null;

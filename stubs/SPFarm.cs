@@ -63,8 +63,8 @@ namespace Microsoft.SharePoint
 		public SPListCollection Lists { get; } = new SPListCollection();
 
 		/// <summary>
-		/// The folder tree that holds attachments: Lists/&lt;list title&gt;/Attachments/&lt;item ID&gt;,
-		/// whose Files are that item's attachments.
+		/// The folder tree that holds attachments: Lists/&lt;list folder name&gt;/Attachments/&lt;item ID&gt;,
+		/// whose Files are that item's attachments. An item without attachments has no folder.
 		/// </summary>
 		public Dictionary<string, SPFolder> Folders
 		{
@@ -76,11 +76,11 @@ namespace Microsoft.SharePoint
 					SPFolder attachments = new SPFolder();
 					foreach (SPListItem item in list.Items)
 					{
-						attachments.SubFolders.Add(item.ID.ToString(), new SPFolder { Files = item.Attachments.files });
+						if (item.Attachments.Count > 0) attachments.SubFolders.Add(item.ID.ToString(), new SPFolder { Files = item.Attachments.files });
 					}
 					SPFolder listFolder = new SPFolder();
 					listFolder.SubFolders.Add("Attachments", attachments);
-					lists.SubFolders.Add(list.Title, listFolder);
+					lists.SubFolders.Add(list.RootFolder.Name, listFolder);
 				}
 				return new Dictionary<string, SPFolder> { { "Lists", lists } };
 			}
@@ -96,6 +96,7 @@ namespace Microsoft.SharePoint
 	/// </summary>
 	public class SPFolder
 	{
+		public string Name { get; internal set; }
 		public Dictionary<string, SPFolder> SubFolders { get; } = new Dictionary<string, SPFolder>(StringComparer.OrdinalIgnoreCase);
 		public List<SPFile> Files { get; internal set; } = new List<SPFile>();
 	}
@@ -203,6 +204,7 @@ namespace Microsoft.SharePoint
 			foreach (XElement listElement in element.Elements("List"))
 			{
 				SPList list = new SPList(web, (string)listElement.Attribute("Title"));
+				list.RootFolder.Name = (string)listElement.Attribute("Folder") ?? list.Title;
 				foreach (XElement field in listElement.Elements("Field")) list.Fields.items.Add(ReadField(field, list));
 				foreach (XElement viewElement in listElement.Elements("View"))
 				{
@@ -228,7 +230,7 @@ namespace Microsoft.SharePoint
 			foreach (SPWeb child in web.Webs) element.Add(WriteWeb(child));
 			foreach (SPList list in web.Lists)
 			{
-				XElement listElement = new XElement("List", new XAttribute("Title", list.Title));
+				XElement listElement = new XElement("List", new XAttribute("Title", list.Title), new XAttribute("Folder", list.RootFolder.Name));
 				foreach (SPField field in list.Fields) listElement.Add(WriteProperties(field, "Field"));
 				foreach (SPView view in list.Views) listElement.Add(WriteProperties(view, "View"));
 				foreach (SPListItem item in list.Items)

@@ -25,6 +25,10 @@ namespace Microsoft.SharePoint
 		}
 
 		public string Title { get; private set; }
+		/// <summary>
+		/// The list's folder, whose name comes from the list's URL and stays when the title changes.
+		/// </summary>
+		public SPFolder RootFolder { get; } = new SPFolder();
 		public SPFieldCollection Fields { get; private set; }
 		public SPViewCollection Views { get; private set; }
 		public SPListItemCollection Items { get; private set; }
@@ -154,6 +158,11 @@ namespace Microsoft.SharePoint
 		internal SPAttachmentCollection(SPListItem item)
 		{
 			this.item = item;
+		}
+
+		public int Count
+		{
+			get { return files.Count; }
 		}
 
 		/// <summary>

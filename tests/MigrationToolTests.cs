@@ -268,6 +268,7 @@ namespace MongoMigrationTool.Tests
 			EditFarm(farm =>
 			{
 				XElement source = farm.Descendants("List").First();
+				source.SetAttributeValue("Folder", "ProjectList");
 				List<XElement> items = source.Elements("Item").ToList();
 				items.ForEach(i => i.Remove());
 				items.Reverse();
